@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+namespace StudyCfg
+{
+    internal class LicenseCommand : Command
+    {
+        public LicenseCommand()
+        {
+            this.Name = "license";
+        }
+
+        /// <summary>
+        /// Dispatches the remaining arguments to activate, cancel or restoreall. Unknown or missing
+        /// subcommands propagate as exceptions.
+        /// </summary>
+        public override bool Execute()
+        {
+            var subCommands = new List<Command>() { new ActivateLicenseCommand(), new CancelLicenseCommand(), new RestoreAllLicenseCommand() };
+
+            ParseCommand(subCommands, this.Arguments).Execute();
+
+            return true;
+        }
+    }
+}

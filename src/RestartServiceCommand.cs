@@ -1,0 +1,75 @@
+using System;
+using System.ServiceProcess;
+
+namespace StudyCfg
+{
+    internal class RestartServiceCommand : Command
+    {
+        public RestartServiceCommand()
+        {
+            this.Name = "restart";
+        }
+
+        public override bool Execute()
+        {
+            if (Arguments.Length < 1)
+            {
+                throw new Exception("Missing service name");
+            }
+
+
+            string serviceName = Arguments[0].Trim();
+
+            int timeoutMilliseconds = 10000;
+
+            // Accepts several aliases per service and maps them to the service name; anything else
+            // throws.
+            if (serviceName.ToLower() == "studyserver" || serviceName.ToLower() == "server" || serviceName.ToLower() == "sanakostudyserver")
+            {
+                serviceName = "StudyServer";
+            }
+            else if (serviceName.ToLower() == "studyhelper" || serviceName.ToLower() == "helper" || serviceName.ToLower() == "sanakostudyhelper")
+            {
+                serviceName = "SanakoStudyHelper";
+            }
+            else
+            {
+                throw new Exception("Unknown service name");
+            }
+
+
+            Console.WriteLine("Restarting service: " + serviceName);
+
+            // Does not check that the service exists; the failure surfaces inside the try.
+            var service = new ServiceController(serviceName);
+
+            try
+            {
+                int millisec1 = Environment.TickCount;
+                TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
+
+                // Stop throws when the service is already stopped, so the start step is then
+                // skipped.
+                service.Stop();
+                service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+
+                // count the rest of the timeout
+                int millisec2 = Environment.TickCount;
+                // Uses what is left of the 10 second budget for the start, e.g. a 3000 ms stop
+                // leaves 7000 ms. If the stop took the full time, WaitForStatus throws
+                // System.ServiceProcess.TimeoutException instead.
+                timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds - (millisec2 - millisec1));
+
+                service.Start();
+                service.WaitForStatus(ServiceControllerStatus.Running, timeout);
+            }
+            catch (Exception ex)
+            {
+                // Failures are printed and the command still returns true.
+                Console.WriteLine(ex.ToString());
+            }
+
+            return true;
+        }
+    }
+}
