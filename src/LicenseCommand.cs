@@ -10,12 +10,12 @@ namespace StudyCfg
         }
 
         /// <summary>
-        /// Dispatches the remaining arguments to activate, cancel or restoreall. Unknown or missing
-        /// subcommands propagate as exceptions.
+        /// Dispatches the remaining arguments to activate, cancel, restoreall or list. Unknown or
+        /// missing subcommands propagate as exceptions.
         /// </summary>
         public override bool Execute()
         {
-            var subCommands = new List<Command>() { new ActivateLicenseCommand(), new CancelLicenseCommand(), new RestoreAllLicenseCommand() };
+            var subCommands = new List<Command>() { new ActivateLicenseCommand(), new CancelLicenseCommand(), new RestoreAllLicenseCommand(), new ListLicensesCommand() };
 
             ParseCommand(subCommands, this.Arguments).Execute();
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Management;
 using System.ServiceProcess;
 using System.Security.Principal;
-using Sanako.Activation;
-using SanakoUtils;
 
 namespace StudyCfg
 {
