@@ -1,16 +1,35 @@
 using System.Diagnostics;
+using System.Xml.Linq;
 
 namespace StudyCfg.Tests;
 
 /// <summary>
 /// Runs the built studycfg.exe under mono as a user does, with MONO_REGISTRY_PATH pointed at a
-/// scratch folder of its own that is deleted on Dispose.
+/// fresh copy of the stand-in registry (stubs/registry) that is deleted on Dispose.
 /// </summary>
 internal sealed class StudyCfgRun : IDisposable
 {
     public static readonly string Root = FindRoot();
 
     public string RegistryPath { get; } = Directory.CreateTempSubdirectory("studycfg-reg-").FullName;
+
+    public StudyCfgRun()
+    {
+        var store = Path.Combine(Root, "stubs", "registry");
+        foreach (var file in Directory.GetFiles(Path.Combine(store, "LocalMachine"), "*", SearchOption.AllDirectories))
+        {
+            var copy = Path.Combine(RegistryPath, Path.GetRelativePath(store, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy)!);
+            File.Copy(file, copy);
+        }
+    }
+
+    /// <summary>The values.xml file of an HKLM key in the store, which Mono keeps in lower case.</summary>
+    public string ValuesFile(string key) =>
+        Path.Combine(RegistryPath, "LocalMachine", Path.Combine(key.ToLowerInvariant().Split('\\')), "values.xml");
+
+    public string? ReadValue(string key, string name) =>
+        XDocument.Load(ValuesFile(key)).Root!.Elements("value").FirstOrDefault(v => (string?)v.Attribute("name") == name)?.Value;
 
     public (int ExitCode, string Output, string Error) Run(params string[] args)
     {
