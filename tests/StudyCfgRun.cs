@@ -31,6 +31,25 @@ internal sealed class StudyCfgRun : IDisposable
     public string? ReadValue(string key, string name) =>
         XDocument.Load(ValuesFile(key)).Root!.Elements("value").FirstOrDefault(v => (string?)v.Attribute("name") == name)?.Value;
 
+    /// <summary>Sets a string value in the store, or removes it where value is null.</summary>
+    public void WriteValue(string key, string name, string? value)
+    {
+        var values = XDocument.Load(ValuesFile(key));
+        values.Root!.Elements("value").Where(v => (string?)v.Attribute("name") == name).Remove();
+        if (value != null)
+        {
+            values.Root.Add(new XElement("value", new XAttribute("name", name), new XAttribute("type", "string"), value));
+        }
+        values.Save(ValuesFile(key));
+    }
+
+    public XElement SysInfo()
+    {
+        var (exitCode, output, error) = Run("sysinfo");
+        Assert.True(exitCode == 0, error);
+        return XElement.Parse(output);
+    }
+
     public (int ExitCode, string Output, string Error) Run(params string[] args)
     {
         var start = new ProcessStartInfo("mono") { RedirectStandardOutput = true, RedirectStandardError = true };
