@@ -65,7 +65,6 @@ public class SysInfoTests
         var folder = Directory.CreateTempSubdirectory("studycfg-student-").FullName;
         var student = Path.Combine(folder, "student");
         File.Copy("/bin/sleep", student);
-        File.SetUnixFileMode(student, UnixFileMode.UserRead | UnixFileMode.UserExecute);
         using var process = Process.Start(student, "60");
         try
         {
