@@ -11,6 +11,8 @@ internal sealed class StudyCfgRun : IDisposable
 {
     public static readonly string Root = FindRoot();
 
+    public static readonly string Exe = Path.Combine(Root, "src", "bin", "Debug", "net48", "studycfg.exe");
+
     public string RegistryPath { get; } = Directory.CreateTempSubdirectory("studycfg-reg-").FullName;
 
     public StudyCfgRun()
@@ -53,7 +55,7 @@ internal sealed class StudyCfgRun : IDisposable
     public (int ExitCode, string Output, string Error) Run(params string[] args)
     {
         var start = new ProcessStartInfo("mono") { RedirectStandardOutput = true, RedirectStandardError = true };
-        start.ArgumentList.Add(Path.Combine(Root, "src", "bin", "Debug", "net48", "studycfg.exe"));
+        start.ArgumentList.Add(Exe);
         foreach (var arg in args)
         {
             start.ArgumentList.Add(arg);

@@ -9,9 +9,6 @@ public class SysInfoTests
 {
     private const string StudentSettings = @"Software\WOW6432Node\Sanako\Study\Student\Settings";
 
-    private static XElement StudentRegistration(XElement sysInfo) =>
-        sysInfo.Element("AppRegistrations")!.Elements("ApplicationRegistry").First(a => a.Element("AppName")!.Value == "Student");
-
     [Fact]
     public void ReportsInstallsServicesAndRegistrations()
     {
@@ -44,7 +41,7 @@ public class SysInfoTests
         try
         {
             var student = Path.Combine(folder, "student.exe");
-            File.Copy(Path.Combine(StudyCfgRun.Root, "src", "bin", "Debug", "net48", "studycfg.exe"), student);
+            File.Copy(StudyCfgRun.Exe, student);
             studycfg.WriteValue(StudentSettings, "InstallFolder", folder);
 
             var assembly = Assert.Single(studycfg.SysInfo().Element("Assemblies")!.Elements("Assembly"));
@@ -74,7 +71,8 @@ public class SysInfoTests
             var listed = sysInfo.Element("Processes")!.Elements("Process").Single(p => p.Element("Id")!.Value == process.Id.ToString());
             Assert.Equal("student", listed.Element("Name")!.Value);
             Assert.Equal(student, listed.Element("Path")!.Value);
-            Assert.Equal(folder, StudentRegistration(sysInfo).Element("InstallFolder")!.Value);
+            var registration = sysInfo.Element("AppRegistrations")!.Elements("ApplicationRegistry").First(a => a.Element("AppName")!.Value == "Student");
+            Assert.Equal(folder, registration.Element("InstallFolder")!.Value);
         }
         finally
         {
