@@ -22,8 +22,7 @@ namespace StudyCfg
 
             tool.ActivateToken(token);
 
-            // Returns false even after ActivateToken returns normally.
-            return false;
+            return true;
         }
     }
 }

@@ -11,15 +11,13 @@ namespace StudyCfg
 
         /// <summary>
         /// Dispatches the remaining arguments to activate, cancel, restoreall or list. Unknown or
-        /// missing subcommands propagate as exceptions.
+        /// missing subcommands propagate as exceptions; the subcommand's result is returned.
         /// </summary>
         public override bool Execute()
         {
             var subCommands = new List<Command>() { new ActivateLicenseCommand(), new CancelLicenseCommand(), new RestoreAllLicenseCommand(), new ListLicensesCommand() };
 
-            ParseCommand(subCommands, this.Arguments).Execute();
-
-            return true;
+            return ParseCommand(subCommands, this.Arguments).Execute();
         }
     }
 }

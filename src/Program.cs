@@ -48,8 +48,8 @@ namespace StudyCfg
 
             ServiceController srvController = new ServiceController(name);
 
-            // Start and wait failures are printed rather than rethrown, so Execute still returns
-            // true and the process exits with success even if the service did not start.
+            // Start and wait failures are printed rather than rethrown, and Execute then returns
+            // false, so the process exits with the error code.
             try
             {
                 TimeSpan tmo = TimeSpan.FromMilliseconds(timeout);
@@ -60,6 +60,11 @@ namespace StudyCfg
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                return false;
+            }
+            finally
+            {
+                srvController.Dispose();
             }
 
             return true;
@@ -91,13 +96,16 @@ namespace StudyCfg
             commandChain.Add(new GetVariableCommand());
             commandChain.Add(new ServiceCommand());
 
-            // Only these four exception types produce the error exit code; any other exception
-            // escapes Main unhandled.
+            // A command that returns false and these four exception types produce the error exit
+            // code; any other exception escapes Main unhandled.
             try
             {
                 Command cmd = Command.ParseCommand(commandChain, args);
 
-                cmd.Execute();
+                if (!cmd.Execute())
+                {
+                    Environment.Exit(EXIT_ERROR);
+                }
             }
             catch (CommandNotFound ex)
             {
@@ -120,8 +128,8 @@ namespace StudyCfg
                 Environment.Exit(EXIT_ERROR);
             }
             
-            // Reached only when no handled exception occurred, since each handler exits the
-            // process first.
+            // Reached only when no handled exception occurred and the command succeeded, since
+            // each handler exits the process first.
             Environment.Exit(EXIT_SUCCESS); // success
 
         }

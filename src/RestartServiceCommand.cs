@@ -48,10 +48,12 @@ namespace StudyCfg
                 int millisec1 = Environment.TickCount;
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
-                // Stop throws when the service is already stopped, so the start step is then
-                // skipped.
-                service.Stop();
-                service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+                // A service that is already stopped is only started.
+                if (service.Status != ServiceControllerStatus.Stopped)
+                {
+                    service.Stop();
+                    service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+                }
 
                 // count the rest of the timeout
                 int millisec2 = Environment.TickCount;
@@ -65,8 +67,13 @@ namespace StudyCfg
             }
             catch (Exception ex)
             {
-                // Failures are printed and the command still returns true.
+                // Failures are printed and the command returns false.
                 Console.WriteLine(ex.ToString());
+                return false;
+            }
+            finally
+            {
+                service.Dispose();
             }
 
             return true;

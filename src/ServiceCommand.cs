@@ -35,9 +35,7 @@ namespace StudyCfg
                 return false;
             }
 
-            subCommand.Execute();
-
-            return true;
+            return subCommand.Execute();
         }
     }
 }

@@ -97,7 +97,7 @@ namespace StudyCfg
             {
                 value = "true";
             }
-            else if (value == "false" || value == "0" || value == "n" || value == "f")
+            else if (value == "false" || value == "0" || value == "no" || value == "n" || value == "f")
             {
                 value = "false";
             }

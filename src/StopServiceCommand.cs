@@ -47,12 +47,17 @@ namespace StudyCfg
 
                 service.Stop();
                 // Waits up to 10 seconds for the stop. A timeout or an already stopped service is
-                // printed, and true is still returned.
+                // printed, and false is returned.
                 service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                return false;
+            }
+            finally
+            {
+                service.Dispose();
             }
 
             return true;

@@ -30,10 +30,10 @@ namespace StudyCfg
 
             var uninstallKeyPath = @"Software\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
 
-            // Returns null when the key is absent, and the next line would then throw.
+            // Returns null when the key is absent, as on a 32-bit system; no entries are then read.
             var uninstallKey = Registry.LocalMachine.OpenSubKey(uninstallKeyPath);
 
-            var uninstallSubKeys = uninstallKey.GetSubKeyNames();
+            var uninstallSubKeys = uninstallKey?.GetSubKeyNames() ?? new string[0];
 
             foreach (var subKey in uninstallSubKeys)
             {
@@ -50,6 +50,7 @@ namespace StudyCfg
                     DisplayVersion = (string)uninstallSubKey.GetValue("DisplayVersion"),
                     ProductCode = subKey
                 };
+                uninstallSubKey.Close();
 
                 // Keeps entries whose publisher contains sanako in any case, plus the examination
                 // module matched by exact display name.
@@ -69,16 +70,22 @@ namespace StudyCfg
                 }
             }
 
+            uninstallKey?.Close();
 
 
             // Takes the first Caption from WMI; null is reported as Unknown.
-            var osObject = (new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem").Get()).Cast<ManagementObject>().Select(x => x.GetPropertyValue("Caption")).FirstOrDefault();
+            object osObject;
+            using (var searcher = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem"))
+            using (var results = searcher.Get())
+            {
+                osObject = results.Cast<ManagementObject>().Select(x => x.GetPropertyValue("Caption")).FirstOrDefault();
+            }
 
             // Names are compared in lowercase, so every entry here must be lowercase.
             var processNames = new List<string> { "studyserver", "studyhelper", "sanakostudyhelper", "tutor", "student", "licenses", "helper" };
 
-            // Only processes whose name is in processNames are kept. The company check returns
-            // false either way, so it never adds a process.
+            // Processes whose name is in processNames are kept, and so are those whose file
+            // company contains sanako.
             var processes = Process.GetProcesses().ToList().Where(p => {
                 if (processNames.Contains(p.ProcessName.ToLower()))
                 {
@@ -94,7 +101,7 @@ namespace StudyCfg
 
                         if (isSanako == true)
                         {
-                            return false;
+                            return true;
                         }
                     }
                     catch (Exception)
@@ -114,6 +121,7 @@ namespace StudyCfg
 
                 String fileVersion = "";
                 String prodVersion = "";
+                String startTime = "";
 
                 // Access to MainModule can throw for processes this tool cannot open; the fields
                 // then keep their defaults.
@@ -127,9 +135,17 @@ namespace StudyCfg
                 {
                 }
 
+                // StartTime throws for processes this tool cannot open; it then stays empty.
+                try
+                {
+                    startTime = string.Format("{0:O}", p.StartTime);
+                }
+                catch (Exception)
+                {
+                }
+
                 // Path falls back to StartInfo.FileName and then to an empty string, so later
-                // EndsWith calls never see null. StartTime can throw for inaccessible processes,
-                // and that exception is not caught here.
+                // EndsWith calls never see null.
                 studyProcesses.Add(new StudyProcess() 
                 {  
                     Id = p.Id, 
@@ -137,7 +153,7 @@ namespace StudyCfg
                     Path = path ?? p.StartInfo.FileName ?? "",
                     FileVersion = fileVersion, 
                     Company = prodVersion, 
-                    StartTime = string.Format("{0:O}", p.StartTime)  
+                    StartTime = startTime
                 });
             });
 
@@ -316,9 +332,9 @@ namespace StudyCfg
             // Files that do not exist are dropped silently.
             var studyAssemblies = assemblies.Where(p => File.Exists(p)).Select(p =>
             {
+                var itemXORHash = "";
                 try
                 {
-                    var itemXORHash = "";
                     try
                     {
                         // SHA-256 of the file bytes in lowercase hex without dashes, e.g. 64
@@ -331,14 +347,14 @@ namespace StudyCfg
                     }
 
                     // Throws for files that are not managed assemblies, which yields an Unknown
-                    // entry with no hash.
+                    // entry that keeps the hash.
                     var assemblyName = AssemblyName.GetAssemblyName(p);
 
                     return new StudyAssembly() { Name = assemblyName.Name, Path = p, FileVersion = assemblyName.Version.ToString(), ProductVersion = assemblyName.Version.ToString(), FullName = assemblyName.FullName.ToString(), ProcessorArchitecture = assemblyName.ProcessorArchitecture.ToString(), Hash = itemXORHash };
                 }
                 catch(Exception)
                 {
-                    return new StudyAssembly() { Name = "Unknown", Path = p, FileVersion = "Unknown", ProductVersion = "Unknown" };
+                    return new StudyAssembly() { Name = "Unknown", Path = p, FileVersion = "Unknown", ProductVersion = "Unknown", Hash = itemXORHash };
                 }
             }).ToList();
 

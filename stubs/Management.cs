@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : ComponentModel.Component
     {
         private readonly string queryString;
 
@@ -17,18 +17,18 @@ namespace System.Management
             this.queryString = queryString;
         }
 
-        public ManagementObject[] Get()
+        public ManagementObjectCollection Get()
         {
             var className = Regex.Match(queryString, @"\bFROM\s+(\w+)", RegexOptions.IgnoreCase).Groups[1].Value;
 
             if (!className.Equals("Win32_OperatingSystem", StringComparison.OrdinalIgnoreCase))
             {
-                return new ManagementObject[0];
+                return new ManagementObjectCollection(new ManagementObject[0]);
             }
 
             var properties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "Caption", OperatingSystemName() } };
 
-            return new[] { new ManagementObject(properties) };
+            return new ManagementObjectCollection(new[] { new ManagementObject(properties) });
         }
 
         /// <summary>
@@ -43,6 +43,30 @@ namespace System.Management
             var line = File.Exists(osRelease) ? File.ReadAllLines(osRelease).FirstOrDefault(l => l.StartsWith(prettyName)) : null;
 
             return line != null ? line.Substring(prettyName.Length).Trim('"') : Environment.OSVersion.VersionString;
+        }
+    }
+
+    public class ManagementObjectCollection : IEnumerable<ManagementObject>, IDisposable
+    {
+        private readonly ManagementObject[] objects;
+
+        public ManagementObjectCollection(ManagementObject[] objects)
+        {
+            this.objects = objects;
+        }
+
+        public IEnumerator<ManagementObject> GetEnumerator()
+        {
+            return ((IEnumerable<ManagementObject>)objects).GetEnumerator();
+        }
+
+        Collections.IEnumerator Collections.IEnumerable.GetEnumerator()
+        {
+            return objects.GetEnumerator();
+        }
+
+        public void Dispose()
+        {
         }
     }
 

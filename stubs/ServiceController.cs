@@ -35,7 +35,7 @@ namespace System.ServiceProcess
         }
     }
 
-    public class ServiceController
+    public class ServiceController : ComponentModel.Component
     {
         private const string ServicesKey = @"SYSTEM\CurrentControlSet\Services";
 

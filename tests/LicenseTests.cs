@@ -18,10 +18,11 @@ public class LicenseTests
     }
 
     [Fact]
-    public void CancelPrintsError()
+    public void FailedCancelPrintsErrorAndEndsNonZero()
     {
         using var studycfg = new StudyCfgRun();
-        var (_, output, _) = studycfg.Run("license", "cancel", "T2");
+        var (exitCode, output, _) = studycfg.Run("license", "cancel", "T2");
+        Assert.Equal(1, exitCode);
         Assert.Equal(new[] { "Cancelling license: T2", "Error" }, output.Trim().Split('\n'));
     }
 }

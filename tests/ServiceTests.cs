@@ -10,6 +10,8 @@ public class ServiceTests
             .Single(s => string.Equals(s.Element("ServiceName")!.Value, serviceName, StringComparison.OrdinalIgnoreCase))
             .Element("Status")?.Value;
 
+    private static (int, string) Done((int ExitCode, string Output, string Error) run) => (run.ExitCode, run.Output.Trim());
+
     [Fact]
     public void StopIsSeenBySysinfo()
     {
@@ -27,10 +29,11 @@ public class ServiceTests
     {
         using var studycfg = new StudyCfgRun();
         studycfg.Run("service", "stop", "server");
-        Assert.Equal("Starting service: StudyServer", studycfg.Run("service", "start", "studyserver").Output.Trim());
+        Assert.Equal((0, "Starting service: StudyServer"), Done(studycfg.Run("service", "start", "studyserver")));
 
-        studycfg.Run("service", "start", "helper");
-        Assert.Equal("Restarting service: SanakoStudyHelper", studycfg.Run("service", "restart", "helper").Output.Trim());
+        // The helper is stopped: restart only starts it. The server is running: restart stops and starts it.
+        Assert.Equal((0, "Restarting service: SanakoStudyHelper"), Done(studycfg.Run("service", "restart", "helper")));
+        Assert.Equal((0, "Restarting service: StudyServer"), Done(studycfg.Run("service", "restart", "server")));
 
         var sysInfo = studycfg.SysInfo();
         Assert.Equal("Running", Status(sysInfo, "StudyServer"));
@@ -38,13 +41,18 @@ public class ServiceTests
     }
 
     [Fact]
-    public void StoppingAStoppedServicePrintsTheFailure()
+    public void FailuresArePrintedAndEndNonZero()
     {
         using var studycfg = new StudyCfgRun();
         var (exitCode, output, _) = studycfg.Run("service", "stop", "SanakoStudyHelper");
-        Assert.Equal(0, exitCode);
+        Assert.Equal(1, exitCode);
         Assert.Contains("System.InvalidOperationException", output);
         Assert.Equal("Stopped", Status(studycfg.SysInfo(), "SanakoStudyHelper"));
+
+        Directory.Delete(Path.GetDirectoryName(studycfg.ValuesFile(@"SYSTEM\CurrentControlSet\Services\SanakoStudyHelper"))!, true);
+        (exitCode, output, _) = studycfg.Run("service", "start", "helper");
+        Assert.Equal(1, exitCode);
+        Assert.Contains("was not found", output);
     }
 
     [Fact]

@@ -15,16 +15,7 @@ internal sealed class StudyCfgRun : IDisposable
 
     public string RegistryPath { get; } = Directory.CreateTempSubdirectory("studycfg-reg-").FullName;
 
-    public StudyCfgRun()
-    {
-        var store = Path.Combine(Root, "stubs", "registry");
-        foreach (var file in Directory.GetFiles(Path.Combine(store, "LocalMachine"), "*", SearchOption.AllDirectories))
-        {
-            var copy = Path.Combine(RegistryPath, Path.GetRelativePath(store, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy)!);
-            File.Copy(file, copy);
-        }
-    }
+    public StudyCfgRun() => CopyTree(Path.Combine(Root, "stubs", "registry", "LocalMachine"), Path.Combine(RegistryPath, "LocalMachine"));
 
     /// <summary>The values.xml file of an HKLM key in the store, which Mono keeps in lower case.</summary>
     public string ValuesFile(string key) =>
@@ -52,7 +43,35 @@ internal sealed class StudyCfgRun : IDisposable
         return XElement.Parse(output);
     }
 
+    /// <summary>
+    /// Mono now and then hangs in Environment.Exit after a registry write, its flush timer's thread
+    /// starting as the runtime shuts down; such a run is killed and made again on the registry as
+    /// it was before.
+    /// </summary>
     public (int ExitCode, string Output, string Error) Run(params string[] args)
+    {
+        var before = Directory.CreateTempSubdirectory("studycfg-before-").FullName;
+        CopyTree(RegistryPath, before);
+        try
+        {
+            for (var attempt = 1; ; attempt++)
+            {
+                var run = RunOnce(args, attempt < 3 ? 15_000 : 60_000);
+                if (run != null)
+                {
+                    return run.Value;
+                }
+                Directory.Delete(RegistryPath, true);
+                CopyTree(before, RegistryPath);
+            }
+        }
+        finally
+        {
+            Directory.Delete(before, true);
+        }
+    }
+
+    private (int ExitCode, string Output, string Error)? RunOnce(string[] args, int timeoutMilliseconds)
     {
         var start = new ProcessStartInfo("mono") { RedirectStandardOutput = true, RedirectStandardError = true };
         start.ArgumentList.Add(Exe);
@@ -64,9 +83,24 @@ internal sealed class StudyCfgRun : IDisposable
 
         using var process = Process.Start(start)!;
         var error = process.StandardError.ReadToEndAsync();
-        var output = process.StandardOutput.ReadToEnd();
-        Assert.True(process.WaitForExit(60_000), "studycfg did not exit");
-        return (process.ExitCode, output, error.Result);
+        var output = process.StandardOutput.ReadToEndAsync();
+        if (!process.WaitForExit(timeoutMilliseconds))
+        {
+            process.Kill();
+            Assert.True(timeoutMilliseconds < 60_000, "studycfg did not exit");
+            return null;
+        }
+        return (process.ExitCode, output.Result, error.Result);
+    }
+
+    private static void CopyTree(string from, string to)
+    {
+        foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            var copy = Path.Combine(to, Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy)!);
+            File.Copy(file, copy);
+        }
     }
 
     public void Dispose() => Directory.Delete(RegistryPath, true);

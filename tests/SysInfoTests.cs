@@ -34,6 +34,17 @@ public class SysInfoTests
     }
 
     [Fact]
+    public void ReportsWithoutThe32BitUninstallKey()
+    {
+        using var studycfg = new StudyCfgRun();
+        Directory.Delete(Path.GetDirectoryName(studycfg.ValuesFile(@"Software\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall"))!, true);
+
+        var sysInfo = studycfg.SysInfo();
+        Assert.Empty(sysInfo.Element("Deployments")!.Elements());
+        Assert.Equal(2, sysInfo.Element("Services")!.Elements("Service").Count());
+    }
+
+    [Fact]
     public void HashesManagedFilesInTheInstallFolder()
     {
         using var studycfg = new StudyCfgRun();
