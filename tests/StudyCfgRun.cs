@@ -56,11 +56,13 @@ internal sealed class StudyCfgRun : IDisposable
         {
             for (var attempt = 1; ; attempt++)
             {
-                var run = RunOnce(args, attempt < 3 ? 15_000 : 60_000);
+                var last = attempt == 3;
+                var run = RunOnce(args, last ? 60_000 : 15_000);
                 if (run != null)
                 {
                     return run.Value;
                 }
+                Assert.False(last, "studycfg did not exit");
                 Directory.Delete(RegistryPath, true);
                 CopyTree(before, RegistryPath);
             }
@@ -87,7 +89,6 @@ internal sealed class StudyCfgRun : IDisposable
         if (!process.WaitForExit(timeoutMilliseconds))
         {
             process.Kill();
-            Assert.True(timeoutMilliseconds < 60_000, "studycfg did not exit");
             return null;
         }
         return (process.ExitCode, output.Result, error.Result);
