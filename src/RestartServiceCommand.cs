@@ -45,7 +45,7 @@ namespace StudyCfg
 
             try
             {
-                int millisec1 = Environment.TickCount;
+                int ticksBeforeStop = Environment.TickCount;
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
                 // A service that is already stopped is only started.
@@ -56,11 +56,11 @@ namespace StudyCfg
                 }
 
                 // count the rest of the timeout
-                int millisec2 = Environment.TickCount;
+                int ticksAfterStop = Environment.TickCount;
                 // Uses what is left of the 10 second budget for the start, e.g. a 3000 ms stop
                 // leaves 7000 ms. If the stop took the full time, WaitForStatus throws
                 // System.ServiceProcess.TimeoutException instead.
-                timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds - (millisec2 - millisec1));
+                timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds - (ticksAfterStop - ticksBeforeStop));
 
                 service.Start();
                 service.WaitForStatus(ServiceControllerStatus.Running, timeout);

@@ -21,38 +21,38 @@ namespace StudyCfg
                 throw new Exception("Missing service name");
             }
 
-            string name = Arguments[0].Trim();
+            string serviceName = Arguments[0].Trim();
 
             // Ten seconds, in milliseconds, for the wait below.
-            int timeout = 10 * 1000;
+            int timeoutMilliseconds = 10 * 1000;
 
             // Aliases are matched case-insensitively after trimming, e.g. " Helper" maps to
             // SanakoStudyHelper; anything else is rejected before any service is touched.
-            if (name.ToLower() == "studyserver" || name.ToLower() == "server" || name.ToLower() == "sanakostudyserver")
+            if (serviceName.ToLower() == "studyserver" || serviceName.ToLower() == "server" || serviceName.ToLower() == "sanakostudyserver")
             {
-                name = "StudyServer";
+                serviceName = "StudyServer";
             }
-            else if (name.ToLower() == "studyhelper" || name.ToLower() == "helper" || name.ToLower() == "sanakostudyhelper")
+            else if (serviceName.ToLower() == "studyhelper" || serviceName.ToLower() == "helper" || serviceName.ToLower() == "sanakostudyhelper")
             {
-                name = "SanakoStudyHelper";
+                serviceName = "SanakoStudyHelper";
             }
             else
             {
                 throw new Exception("Unknown service name");
             }
 
-            Console.WriteLine("Starting service: " + name);
+            Console.WriteLine("Starting service: " + serviceName);
 
-            ServiceController srvController = new ServiceController(name);
+            ServiceController service = new ServiceController(serviceName);
 
             // Start and wait failures are printed rather than rethrown, and Execute then returns
             // false, so the process exits with the error code.
             try
             {
-                TimeSpan tmo = TimeSpan.FromMilliseconds(timeout);
+                TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
-                srvController.Start();
-                srvController.WaitForStatus(ServiceControllerStatus.Running, tmo);
+                service.Start();
+                service.WaitForStatus(ServiceControllerStatus.Running, timeout);
             }
             catch (Exception ex)
             {
@@ -61,7 +61,7 @@ namespace StudyCfg
             }
             finally
             {
-                srvController.Dispose();
+                service.Dispose();
             }
 
             return true;

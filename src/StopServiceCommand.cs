@@ -42,7 +42,6 @@ namespace StudyCfg
             
             try
             {
-                int millisec1 = Environment.TickCount;
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
                 service.Stop();
