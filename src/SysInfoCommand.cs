@@ -26,7 +26,7 @@ namespace StudyCfg
         public override bool Execute()
         {
 
-            var installaionList = new List<InstallationInfo>();
+            var installationList = new List<InstallationInfo>();
 
             var uninstallKeyPath = @"Software\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
 
@@ -66,7 +66,7 @@ namespace StudyCfg
 
                 if (spotted)
                 {
-                    installaionList.Add(item);
+                    installationList.Add(item);
                 }
             }
 
@@ -120,7 +120,7 @@ namespace StudyCfg
                 String path = null;
 
                 String fileVersion = "";
-                String prodVersion = "";
+                String company = "";
                 String startTime = "";
 
                 // Access to MainModule can throw for processes this tool cannot open; the fields
@@ -129,7 +129,7 @@ namespace StudyCfg
                 {
                     path = p.MainModule.FileName;
                     fileVersion = p.MainModule?.FileVersionInfo.FileVersion;
-                    prodVersion = p.MainModule?.FileVersionInfo.CompanyName;
+                    company = p.MainModule?.FileVersionInfo.CompanyName;
                 }
                 catch (Exception)
                 {
@@ -152,7 +152,7 @@ namespace StudyCfg
                     Name = p.ProcessName, 
                     Path = path ?? p.StartInfo.FileName ?? "",
                     FileVersion = fileVersion, 
-                    Company = prodVersion, 
+                    Company = company, 
                     StartTime = startTime
                 });
             });
@@ -189,13 +189,13 @@ namespace StudyCfg
             // swallows.
             if (string.IsNullOrEmpty(instFolderStudent))
             {
-                var xp = studyProcesses.Where(x =>  x.Name.ToLower() == "student" ||  x.Path.ToLower().EndsWith("student.exe")).FirstOrDefault();
+                var studyProcess = studyProcesses.Where(x =>  x.Name.ToLower() == "student" ||  x.Path.ToLower().EndsWith("student.exe")).FirstOrDefault();
 
-                if (xp != null)
+                if (studyProcess != null)
                 {
                     try
                     {
-                        instFolderStudent = Directory.GetParent(xp.Path).FullName;
+                        instFolderStudent = Directory.GetParent(studyProcess.Path).FullName;
                     }
                     catch (Exception)
                     {
@@ -205,13 +205,13 @@ namespace StudyCfg
 
             if (string.IsNullOrEmpty(instFolderTutor))
             {
-                var xp = studyProcesses.Where(x => x.Name.ToLower() == "tutor" || x.Path.ToLower().EndsWith("tutor.exe")).FirstOrDefault();
+                var studyProcess = studyProcesses.Where(x => x.Name.ToLower() == "tutor" || x.Path.ToLower().EndsWith("tutor.exe")).FirstOrDefault();
 
-                if (xp != null)
+                if (studyProcess != null)
                 {
                     try
                     {
-                        instFolderTutor = Directory.GetParent(xp.Path).FullName;
+                        instFolderTutor = Directory.GetParent(studyProcess.Path).FullName;
                     }
                     catch (Exception)
                     {
@@ -221,13 +221,13 @@ namespace StudyCfg
 
             if (string.IsNullOrEmpty(instFolderServer))
             {
-                var xp = studyProcesses.Where(x => x.Name.ToLower() == "studyserver" || x.Path.ToLower().EndsWith("studyserver.exe")).FirstOrDefault();
+                var studyProcess = studyProcesses.Where(x => x.Name.ToLower() == "studyserver" || x.Path.ToLower().EndsWith("studyserver.exe")).FirstOrDefault();
 
-                if (xp != null)
+                if (studyProcess != null)
                 {
                     try
                     {
-                        instFolderServer = Directory.GetParent(xp.Path).FullName;
+                        instFolderServer = Directory.GetParent(studyProcess.Path).FullName;
                     }
                     catch (Exception)
                     {
@@ -239,13 +239,13 @@ namespace StudyCfg
             {
                 // Matches any path ending in helper.exe, which also covers studyhelper.exe and
                 // sanakostudyhelper.exe.
-                var xp = studyProcesses.Where(x => x.Name.ToLower() == "studyhelper" || x.Path.ToLower().EndsWith("helper.exe")).FirstOrDefault();
+                var studyProcess = studyProcesses.Where(x => x.Name.ToLower() == "studyhelper" || x.Path.ToLower().EndsWith("helper.exe")).FirstOrDefault();
 
-                if (xp != null)
+                if (studyProcess != null)
                 {
                     try
                     {
-                        instFolderHelper = Directory.GetParent(xp.Path).FullName;
+                        instFolderHelper = Directory.GetParent(studyProcess.Path).FullName;
                     }
                     catch (Exception)
                     {
@@ -332,7 +332,7 @@ namespace StudyCfg
             // Files that do not exist are dropped silently.
             var studyAssemblies = assemblies.Where(p => File.Exists(p)).Select(p =>
             {
-                var itemXORHash = "";
+                var hash = "";
                 try
                 {
                     try
@@ -340,7 +340,7 @@ namespace StudyCfg
                         // SHA-256 of the file bytes in lowercase hex without dashes, e.g. 64
                         // characters.
                         using (FileStream fs = File.OpenRead(p))
-                            itemXORHash = BitConverter.ToString(SHA256.Create().ComputeHash(fs)).Replace("-", "").ToLower();
+                            hash = BitConverter.ToString(SHA256.Create().ComputeHash(fs)).Replace("-", "").ToLower();
                     }
                     catch (Exception)
                     {
@@ -350,11 +350,11 @@ namespace StudyCfg
                     // entry that keeps the hash.
                     var assemblyName = AssemblyName.GetAssemblyName(p);
 
-                    return new StudyAssembly() { Name = assemblyName.Name, Path = p, FileVersion = assemblyName.Version.ToString(), ProductVersion = assemblyName.Version.ToString(), FullName = assemblyName.FullName.ToString(), ProcessorArchitecture = assemblyName.ProcessorArchitecture.ToString(), Hash = itemXORHash };
+                    return new StudyAssembly() { Name = assemblyName.Name, Path = p, FileVersion = assemblyName.Version.ToString(), ProductVersion = assemblyName.Version.ToString(), FullName = assemblyName.FullName, ProcessorArchitecture = assemblyName.ProcessorArchitecture.ToString(), Hash = hash };
                 }
                 catch(Exception)
                 {
-                    return new StudyAssembly() { Name = "Unknown", Path = p, FileVersion = "Unknown", ProductVersion = "Unknown", Hash = itemXORHash };
+                    return new StudyAssembly() { Name = "Unknown", Path = p, FileVersion = "Unknown", ProductVersion = "Unknown", Hash = hash };
                 }
             }).ToList();
 
@@ -367,7 +367,7 @@ namespace StudyCfg
                     Name = Environment.OSVersion.VersionString,
                     FriendlyName = osObject != null ? osObject.ToString() : "Unknown"
                 },
-                Deployments = installaionList,
+                Deployments = installationList,
                 Processes = studyProcesses,
                 Services = services,
                 AppRegistrations = appRegistrations,
