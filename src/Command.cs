@@ -45,8 +45,7 @@ namespace StudyCfg
         public static bool TryParseCommand(List<Command> commands, string[] args, out Command command){
             try
             {
-                var foundCommand = Command.ParseCommand(commands, args);
-                command = foundCommand;
+                command = Command.ParseCommand(commands, args);
                 return true;
             }
             catch(CommandNotFound)

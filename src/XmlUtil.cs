@@ -64,17 +64,15 @@ namespace StudyCfg
     {
         public static string Serialize(T obj)
         {
-            XmlSerializer xsSubmit = new XmlSerializer(typeof(T));
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
 
-            using (var sww = new StringWriter())
+            using (var stringWriter = new StringWriter())
             {
-                using (XmlWriter writer = new XmlTextWriter(sww) { Formatting = Formatting.Indented })
+                using (XmlWriter writer = new XmlTextWriter(stringWriter) { Formatting = Formatting.Indented })
                 {
-                    xsSubmit.Serialize(writer, obj);
+                    serializer.Serialize(writer, obj);
 
-                    var xml = sww.ToString(); // Your XML
-
-                    return xml;
+                    return stringWriter.ToString();
                 }
             }
         }
