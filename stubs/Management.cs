@@ -46,7 +46,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable<ManagementObject>, IDisposable
+    public class ManagementObjectCollection : Collections.IEnumerable, IDisposable
     {
         private readonly ManagementObject[] objects;
 
@@ -55,12 +55,7 @@ namespace System.Management
             this.objects = objects;
         }
 
-        public IEnumerator<ManagementObject> GetEnumerator()
-        {
-            return ((IEnumerable<ManagementObject>)objects).GetEnumerator();
-        }
-
-        Collections.IEnumerator Collections.IEnumerable.GetEnumerator()
+        public Collections.IEnumerator GetEnumerator()
         {
             return objects.GetEnumerator();
         }
